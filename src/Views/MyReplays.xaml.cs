@@ -1,0 +1,23 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using AlriRex.ViewModels;
+
+namespace AlriRex.Views;
+
+public partial class MyReplays : ResourceDictionary
+{
+    public MyReplays()
+    {
+    }
+
+    /// <summary>
+    /// Setting Handled rejects the typed text, so only input the shared numeric check accepts
+    /// reaches the box.
+    /// </summary>
+    private void TextInputNumericOnly(object sender, TextCompositionEventArgs e)
+    {
+        e.Handled = !ApplicationViewModel.IsValidTextInputNumericOnly(e.Text,
+            (sender as TextBox).Text, sender);
+    }
+}
