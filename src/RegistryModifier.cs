@@ -9,7 +9,6 @@ using System.Linq;
 using AdonisUI.Controls;
 
 using Microsoft.Win32;
-using SevenZip;
 
 namespace AlriRex
 {

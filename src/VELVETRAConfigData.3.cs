@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AdonisUI.Controls;
 using AlriRex.Translations;
-using AdonisUI.Extensions;
 
 namespace AlriRex
 {

@@ -11,7 +11,7 @@ using AlriRex.ViewModels;
 using System.CodeDom.Compiler;
 using System.Security.Policy;
 using SevenZipExtractor;
-using INIFile = AlriRex.Models.INIFile;
+using INIFile = AlriRex.INIFile;
 using AdonisUI.Controls;
 using MessageBox = AdonisUI.Controls.MessageBox;
 using MessageBoxButton = AdonisUI.Controls.MessageBoxButton;

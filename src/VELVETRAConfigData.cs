@@ -36,11 +36,6 @@ namespace AlriRex
         public bool IsDebugMode;
         public List<string> OneTimeErrorMsgShownStateList;
 
-        public enum RBRInstallType
-        {
-            FULL,
-            REGULAR
-        }
         public RBRInstallType InstallType;
 
         private string _RBRRootPath;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using AlriRex.ExternalLinks;
 using AlriRex.Framework;
 using AlriRex.Translations;
 

@@ -1,5 +1,4 @@
 using AdonisUI.Controls;
-using AlriRex.Extensions;
 using AlriRex.Framework;
 using AlriRex.Translations;
 using System;

@@ -1,5 +1,5 @@
 using AlriRex.Utils;
-using AlriRex.WndMain.Models;
+using SkinManager = AlriRex.WndMain.Models.SkinManager;
 using System.Collections.Generic;
 
 namespace AlriRex.WndSkinImportPick.ViewModels

@@ -1,0 +1,11 @@
+using System;
+
+namespace AlriRex
+{
+    public class CheckBoxListItem
+    {
+        public string ItemText { get { throw new NotImplementedException(); } }
+        public bool ItemChecked { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        public static string GetPluginConfigFilePath(string pluginName, string pluginPathWithoutExt, string rbrRootPath) { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace AlriRex
+{
+    internal static class VELVETRAAttributes
+    {
+        public static string ReadVELVETRAStageAttribute(int mapId, string attributeName) { throw new NotImplementedException(); }
+    }
+}

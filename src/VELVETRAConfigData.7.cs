@@ -1,0 +1,9 @@
+using System;
+
+namespace AlriRex
+{
+    public partial class VELVETRAConfigData
+    {
+        public void ReadAllConfigurations() { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AlriRex.ViewModels
+{
+    internal class WelcomeTipsViewModel
+    {
+    }
+}
