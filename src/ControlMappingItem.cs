@@ -192,7 +192,7 @@ namespace AlriRex
         }
 
         // ------------------------------------------------------------------------------
-        private void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

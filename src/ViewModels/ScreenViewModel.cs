@@ -2,6 +2,8 @@ using AdonisUI.Controls;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using System;
+using System.Windows.Input;
+using AlriRex.Framework;
 using AlriRex.Translations;
 using static AlriRex.VELVETRAConfigData;
 
@@ -326,6 +328,7 @@ namespace AlriRex.ViewModels
                     RaisePropertyChanged("VRUseVirtualRealityRBRVR");
                     RaisePropertyChanged("VRUseVirtualRealityOpenRBRVR");
                     RaisePropertyChanged("VRUseVirtualRealityPluginType");
+                    RaisePropertyChanged("VRShowFoveatedRenderingButton");
                 }
 
                 // Runs on every set, changed or not, so the plugin folders always agree with the
@@ -503,6 +506,11 @@ namespace AlriRex.ViewModels
                 SetProperty(ref Obj.VRFoveatedRendering, value);
             }
         }
+
+        /// <summary>
+        /// Shows the VR control mappings window as a dialog of the main window.
+        /// </summary>
+        public ICommand ShowVRControlMappingsCommand { get; private set; }
 
         public string VRFoveatedRenderingInfoUri
         {
@@ -1105,13 +1113,19 @@ namespace AlriRex.ViewModels
         public void Init()
         {
             // AlreadyInitialized is set once and never cleared here, so later calls do nothing.
-            // The try block contains only the flag, and an exception is only written to the debug
-            // output.
+            // An exception is only written to the debug output.
             if (!AlreadyInitialized)  // Needs to be like this, because it needs to be shown somewhere at startup, else the actual rendering is delayed until the screen comes up
             {
                 try
                 {
-                    
+                    ShowVRControlMappingsCommand = DelegatedCommand.With((object _) =>
+                    {
+                        // OK in the window saves the mappings, Cancel reads them back.
+                        ControlMappingsWindow controlMappingsWindow = new ControlMappingsWindow();
+                        controlMappingsWindow.Owner = System.Windows.Application.Current.MainWindow;
+                        controlMappingsWindow.ShowDialog();
+                    });
+
                    AlreadyInitialized = true;
                 }
                 catch (Exception e)
