@@ -1,12 +1,91 @@
-using System;
+using AlriRex.Utils;
 
 namespace AlriRex
 {
-    public class CheckBoxListItem
+    /// <summary>
+    /// One plugin of the Plugins page: its name and whether it is enabled. ApplyChanges renames
+    /// Plugins\&lt;ItemText&gt;.dll to .dll.disabled and back by ItemChecked.
+    /// </summary>
+    public class CheckBoxListItem : ObservableObject
     {
-        public CheckBoxListItem(string itemText, bool itemChecked) { throw new NotImplementedException(); }
-        public string ItemText { get { throw new NotImplementedException(); } }
-        public bool ItemChecked { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-        public static string GetPluginConfigFilePath(string pluginName, string pluginPathWithoutExt, string rbrRootPath) { throw new NotImplementedException(); }
+        private readonly string itemText;
+        private bool itemChecked;
+
+        /// <summary>
+        /// Sets the state without marking pending changes, as when the list is read at start.
+        /// </summary>
+        public CheckBoxListItem(string itemText, bool itemChecked)
+        {
+            this.itemText = itemText;
+            this.itemChecked = itemChecked;
+        }
+
+        /// <summary>
+        /// The plugin's name: its file name without ".dll".
+        /// </summary>
+        public string ItemText
+        {
+            get { return itemText; }
+        }
+
+        /// <summary>
+        /// The text shown: the description of a known plugin, the name otherwise.
+        /// </summary>
+        public string DisplayText
+        {
+            get
+            {
+                string displayText;
+                return VELVETRAConfigData.Obj.PluginsDisplayText.TryGetValue(itemText, out displayText) ? displayText : itemText;
+            }
+        }
+
+        /// <summary>
+        /// Whether the plugin is enabled. A change marks pending changes.
+        /// </summary>
+        public bool ItemChecked
+        {
+            get { return itemChecked; }
+            set
+            {
+                if (SetField(ref itemChecked, value))
+                {
+                    VELVETRAConfigData.Obj.PendingChanges = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The plugin's own settings file, as ApplyChanges names it, when the file exists; ""
+        /// for other plugins or a missing file. pluginPathWithoutExt is Plugins\&lt;pluginName&gt;
+        /// under the game folder.
+        /// </summary>
+        public static string GetPluginConfigFilePath(string pluginName, string pluginPathWithoutExt, string rbrRootPath)
+        {
+            string configFilePath;
+            switch ((pluginName ?? "").ToLowerInvariant())
+            {
+                case "rbrvrconfig":
+                    configFilePath = rbrRootPath + "\\RBRvr.cfg";
+                    break;
+                case "openrbrvr":
+                case "openrbrtriples":
+                    configFilePath = pluginPathWithoutExt + ".toml";
+                    break;
+                case "ngpcarmenu":
+                    configFilePath = pluginPathWithoutExt + ".ini";
+                    break;
+                case "gaugerplugin":
+                    configFilePath = pluginPathWithoutExt + ".cfg";
+                    break;
+                case "pacenote":
+                    configFilePath = pluginPathWithoutExt + "\\PaceNote.ini";
+                    break;
+                default:
+                    return "";
+            }
+
+            return File.Exists(configFilePath) ? configFilePath : "";
+        }
     }
 }
