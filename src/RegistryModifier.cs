@@ -79,7 +79,7 @@ namespace AlriRex
 			// The " /y" argument lets reg.exe overwrite the .tmp file from the previous key.
 			List<string> keys = GetListOfRegistryKeyNames(regFileName);
 			string bakRegFileName2 = bakRegFileName + ".tmp";
-			using (StreamWriter sw = new StreamWriter(bakRegFileName))
+			using (StreamWriter sw = new StreamWriter(bakRegFileName, false, System.Text.Encoding.Unicode))
 			{
 				// The combined backup gets one header line. The header of each per-key export is
 				// filtered out below, so it does not repeat inside the file.

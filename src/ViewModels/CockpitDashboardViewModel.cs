@@ -243,9 +243,10 @@ namespace AlriRex.ViewModels
                 // Only the 2D race and VR race full styles notify the configuration through
                 // DigidashStyleOptionsChanged; the replay and mini setters do not.
                 VELVETRAConfigData.Obj.DigidashStyleOptionsChanged();
-                // The readme path depends on the style, so the bound info link must refresh
-                // whenever the style is set.
+                // The readme path and the preview depend on the style, so the bound info link and
+                // image must refresh whenever the style is set.
                 RaisePropertyChanged(nameof(RBRFullDigidash2DRaceStyleInfoTextUri));
+                RaisePropertyChanged(nameof(RBRFullDigidash2DRacePreviewImg));
             }
         }
 
@@ -276,6 +277,7 @@ namespace AlriRex.ViewModels
             {
                 SetProperty(ref VELVETRAConfigData.Obj.RBRFullDigidashReplayStyle, value, nameof(RBRFullDigidashReplayStyle));
                 RaisePropertyChanged(nameof(RBRFullDigidashReplayStyleInfoTextUri));
+                RaisePropertyChanged(nameof(RBRFullDigidashReplayPreviewImg));
             }
         }
 
@@ -304,13 +306,13 @@ namespace AlriRex.ViewModels
                 SetProperty(ref VELVETRAConfigData.Obj.RBRFullDigidashVRRaceStyle, value, nameof(RBRFullDigidashVRRaceStyle));
                 VELVETRAConfigData.Obj.DigidashStyleOptionsChanged();
                 RaisePropertyChanged(nameof(RBRFullDigidashVRRaceStyleInfoTextUri));
+                RaisePropertyChanged(nameof(RBRFullDigidashVRRacePreviewImg));
             }
         }
 
         /// <summary>
-        /// Computed on every read, which touches the disk. Setting the style does not raise a
-        /// change for this property, so a binding refreshes the image only if something else
-        /// notifies it.
+        /// Computed on every read, which touches the disk. Setting the style raises a change for
+        /// this property, so the bound preview follows the chosen style.
         /// </summary>
         public BitmapImage RBRFullDigidash2DRacePreviewImg
         {

@@ -60,13 +60,16 @@ namespace AlriRex.ViewModels
             set 
             { 
                 if(SetProperty(ref VELVETRAConfigData.Obj.RBRUseFFB, value, nameof(RBRUseFFB))) 
+                {
                     RaisePropertyChanged(nameof(RBRUseFFBVisibility));
+                    RaisePropertyChanged(nameof(ShowAdaptiveFFBOptions));
+                }
             }
         }
         /// <summary>
         /// True only for an NGP version strictly between 0 and 770, e.g. 769 shows the options
-        /// while 0 (unknown) and 770 hide them. Nothing in this class raises a change for it, so
-        /// the view must re-read it.
+        /// while 0 (unknown) and 770 hide them. RBRUseFFB raises it when it changes; advanced mode
+        /// and version changes do not raise it from here.
         /// </summary>
         public bool ShowAdaptiveFFBOptions => VELVETRAConfigData.Obj.IsAdvancedMode && VELVETRAConfigData.Obj.RBRUseFFB && VELVETRAConfigData.Obj.NGPVersion > 0 && VELVETRAConfigData.Obj.NGPVersion < 770;
         public bool FIXAdaptiveFFB

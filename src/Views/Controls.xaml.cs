@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Navigation;
+using AlriRex.Behaviors;
 using AlriRex.ViewModels;
 
 namespace AlriRex.Views;
@@ -19,5 +21,15 @@ public partial class Controls : ResourceDictionary
     {
         e.Handled = !ApplicationViewModel.IsValidTextInputNumericOnly(e.Text,
             (sender as TextBox).Text, sender);
+    }
+
+    /// <summary>
+    /// Opens the link's target (a .reg or readme file, or notepad:///path) through the shared
+    /// link handling instead of the browser.
+    /// </summary>
+    private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+    {
+        HyperlinkExtension.ProcessURIHyperlink(e.Uri, false);
+        e.Handled = true;
     }
 }
