@@ -21,6 +21,15 @@ public partial class MiveRel : ResourceDictionary
         ((pwdBox).DataContext as MiveRelViewModel).VELVETRAUserPwd = pwdBox.Password;
     }
     /// <summary>
+    /// A stored password shows as the placeholder the view model ignores; the box's Tag holds the
+    /// bound password.
+    /// </summary>
+    private void VELVETRAUserPwd_Loaded(object sender, RoutedEventArgs e)
+    {
+        PasswordBox pwdBox = sender as PasswordBox;
+        if (!String.IsNullOrEmpty(pwdBox.Tag as string)) pwdBox.Password = "**********";
+    }
+    /// <summary>
     /// Setting Handled rejects the typed text, so only input the shared numeric check accepts
     /// reaches the box.
     /// </summary>
