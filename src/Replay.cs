@@ -152,9 +152,9 @@ namespace AlriRex
 		protected static string FallbackLogicRallyName(string metadataFileName)
 		{
 			string rallyName = Path.GetFileNameWithoutExtension(metadataFileName);
-			if (rallyName.Length > 4 && rallyName.Substring(0, 4) == "velvetra_")
+			if (rallyName.Length > 9 && rallyName.Substring(0, 9) == "velvetra_")
 			{
-				rallyName = rallyName.Substring(4);
+				rallyName = rallyName.Substring(9);
 				if (VELVETRAConfigData.Obj.VELVETRAUserName.Length > 0 && rallyName.StartsWith(VELVETRAConfigData.Obj.VELVETRAUserName + "_", StringComparison.Ordinal))
 				{
 					// Filename has VELVETRA username prefix

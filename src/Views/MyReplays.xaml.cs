@@ -12,6 +12,15 @@ public partial class MyReplays : ResourceDictionary
     }
 
     /// <summary>
+    /// Hands the list's selected replays to SelectedReplaysCommand (bound to the list's Tag), which
+    /// enables Play and Delete from them.
+    /// </summary>
+    private void Replays_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        ListBox listBox = sender as ListBox;
+        (listBox.Tag as ICommand).Execute(listBox.SelectedItems);
+    }
+    /// <summary>
     /// Setting Handled rejects the typed text, so only input the shared numeric check accepts
     /// reaches the box.
     /// </summary>
