@@ -10,7 +10,7 @@ namespace AlriRex
         public void ApplyChangesNoPendingChanges()
         {
             // Each launcher profile has its own settings file under the tornevan Configs folder.
-            INIFile configINIFile = new INIFile(RBRRootPath + @"\velvetra_launcher\Configs\" + LauncherProfileName + ".ini", INIFile.IniFileType.Ini);
+            INIFile configINIFile = new INIFile(RBRRootPath + @"\tornevan\Configs\" + LauncherProfileName + ".ini", INIFile.IniFileType.Ini);
 
             configINIFile.WriteValueBool("TorneVan", "SteeringFFBRegFix", this.NGPSteeringFFBRegFix, INIFile.BoolValueType.OneZero, true);
             // The "[model]" placeholder is written as an empty value, so a profile never stores

@@ -647,8 +647,8 @@ namespace AlriRex {
                 if (IsDebugMode) FileTools.DebugOutput("Writing digidash options");
                 // copy digidash files if needed
                 if (string.Compare(RBRFullDigidashRaceStyle, "custom", true) != 0 && String.Compare(RBRFullDigidashRaceStyle, "disabled", true) != 0) {
-                    FileTools.CopyFiles(RBRRootPath + @"\velvetra_launcher\Dashboards\Default full\Generic", RBRRootPath + @"\Generic", "PC_*.dds");
-                    FileTools.CopyFiles(RBRRootPath + @"\velvetra_launcher\Dashboards\Default full\Generic", RBRRootPath + @"\Generic", "PC_*.bnk");
+                    FileTools.CopyFiles(RBRRootPath + @"\tornevan\Dashboards\Default full\Generic", RBRRootPath + @"\Generic", "PC_*.dds");
+                    FileTools.CopyFiles(RBRRootPath + @"\tornevan\Dashboards\Default full\Generic", RBRRootPath + @"\Generic", "PC_*.bnk");
                 }
 
                 ApplyDigidashSetup(RBRFullDigidashReplayStyle, "digidash", "replay");
@@ -881,7 +881,7 @@ namespace AlriRex {
                 if (IsDebugMode) FileTools.DebugOutput($"Writing launcher config profile file {LauncherProfileName}");
                 // An empty profile name saves to default.ini here, though the profile file opened
                 // earlier uses the name as is.
-                WriteProfilePropertyValues(RBRRootPath + @"\velvetra_launcher\Configs\" + (String.IsNullOrEmpty(LauncherProfileName) ? "default" : LauncherProfileName) + ".ini");
+                WriteProfilePropertyValues(RBRRootPath + @"\tornevan\Configs\" + (String.IsNullOrEmpty(LauncherProfileName) ? "default" : LauncherProfileName) + ".ini");
 
                 IsApplyingSettings = false;
 
