@@ -1,4 +1,5 @@
 using AdonisUI.Controls;
+using AlriRex.Behaviors;
 using AlriRex.Translations;
 using AlriRex.ViewModels;
 using System;
@@ -61,6 +62,17 @@ namespace AlriRex
         private void Close(object sender, RoutedEventArgs e)
         {
             this.Close();
+        }
+
+        /// <summary>
+        /// Opens a tip's "more info" link. A relative link is taken from the tornevan folder
+        /// under the game root path, as the tips' images are.
+        /// </summary>
+        private void MoreInfo_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            Uri uri = e.Uri.IsAbsoluteUri ? e.Uri : new Uri(VELVETRAConfigData.Obj.RBRRootPath + "\\tornevan\\" + e.Uri.OriginalString);
+            HyperlinkExtension.ProcessURIHyperlink(uri, false);
+            e.Handled = true;
         }
 
         /// <summary>
