@@ -21,8 +21,6 @@ namespace AlriRex
             // Configurations must be loaded before the view model is created and before
             // RBRRootPath is used below.
             VELVETRAConfigData.Obj.ReadAllConfigurations();
-            // The file watch starts once the settings (IsDebugMode) are known.
-            VELVETRAConfigData.Obj.StartFileMonitorThread();
             DataContext = new ViewModels.ApplicationViewModel(ViewModels.ApplicationWindowType.MainWindow);
 
             InitializeComponent();
