@@ -204,7 +204,7 @@ namespace AlriRex.Services
         /// The suffix keys are tried in this order, so an external texture wins over an internal
         /// one. Without any match, the longest .dds name is used; null when the folder has no .dds.
         /// </summary>
-        private static string GetFingerprintDDSTextureFileName(string texturePath)
+        internal static string GetFingerprintDDSTextureFileName(string texturePath)
         {
             string dDSTextureExternalFile;
             string[] ddsFileNameFindKeys = new string[]
