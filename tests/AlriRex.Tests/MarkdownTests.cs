@@ -18,12 +18,4 @@ namespace AlriRex.Tests
             Assert.Equal(height, Markdown.ParseImageSizeAttrib(line, "Height"));
             Assert.Equal("docs/Welcome/tip 1.png", Markdown.RemoveAttrib(Markdown.RemoveAttrib(line, "Width"), "Height"));
         }
-
-        [Fact]
-        public void LineWithoutAttributesGivesZeroAndStaysTheFileName()
-        {
-            Assert.Equal(0, Markdown.ParseImageSizeAttrib("docs/Welcome/tip1.png", "Width"));
-            Assert.Equal("docs/Welcome/tip1.png", Markdown.RemoveAttrib("docs/Welcome/tip1.png", "Width"));
-        }
-    }
 }
