@@ -18,4 +18,5 @@ namespace AlriRex.Tests
             Assert.Equal(height, Markdown.ParseImageSizeAttrib(line, "Height"));
             Assert.Equal("docs/Welcome/tip 1.png", Markdown.RemoveAttrib(Markdown.RemoveAttrib(line, "Width"), "Height"));
         }
+    }
 }
