@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Controls;
 using AlriRex.Framework;
+using AlriRex.Translations;
 
 namespace AlriRex.ViewModels
 {
@@ -78,6 +79,15 @@ namespace AlriRex.ViewModels
                 Pages.Add(new PluginsViewModel());
                 Pages.Add(new RaceStatsViewModel());
                 SelectedPage = Pages[0];
+
+                // The page names are translated texts: a new language renames them.
+                TranslationSource.Instance.PropertyChanged += (sender, e) =>
+                {
+                    foreach (ViewModel page in Pages)
+                    {
+                        page.RaisePropertyChanged(nameof(IApplicationContentView.Name));
+                    }
+                };
             }
         }
 
