@@ -15,7 +15,6 @@ namespace AlriRex
     {
         #region Reading
 
-
         /// <summary>
         /// Loads every setting at start: the counterpart of ApplyChanges and the other Apply
         /// methods. Each value is read from the file, section and key its writer uses, with the
@@ -612,7 +611,6 @@ namespace AlriRex
         {
             return (float)Math.Round(iniFile.ReadValueFloat(section, key, defaultFraction) * 100.0, 4);
         }
-
 
         #endregion
     }

@@ -7,10 +7,7 @@ namespace AdonisUI.Controls
     /// </summary>
     public enum MessageBoxButton
     {
-        OK = 0,
-        OKCancel = 1,
-        YesNoCancel = 3,
-        YesNo = 4
+        OK = 0
     }
 
     /// <summary>
@@ -18,9 +15,7 @@ namespace AdonisUI.Controls
     /// </summary>
     public enum MessageBoxImage
     {
-        None = 0,
         Error = 16,
-        Question = 32,
         Warning = 48,
         Information = 64
     }
@@ -30,11 +25,7 @@ namespace AdonisUI.Controls
     /// </summary>
     public enum MessageBoxResult
     {
-        None = 0,
-        OK = 1,
-        Cancel = 2,
-        Yes = 6,
-        No = 7
+        None = 0
     }
 
     /// <summary>
