@@ -131,13 +131,6 @@ namespace AlriRex
             if (applyGaugerPluginStatus)
             {
                 ApplyEnableDisablePlugin("GaugerPlugin", GetEnableDisablePluginStatus("GaugerPlugin"));
-
-                INIFile gameConfigIni = new INIFile(RBRRootPath + "\\RichardBurnsRally.ini", INIFile.IniFileType.Ini);
-
-                // Non-short-circuit &, but both sides are bools, so the result is the same as &&.
-                // VR resolution is used only when VR is on and the override is set.
-                gameConfigIni.WriteValueInt("Settings", "XRes", VROverrideResolution & vrEnabled ? VRXRes : RBRXRes);
-                gameConfigIni.WriteValueInt("Settings", "YRes", VROverrideResolution & vrEnabled ? VRYRes : RBRYRes);
             }
         }
 
