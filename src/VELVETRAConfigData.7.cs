@@ -107,8 +107,8 @@ namespace AlriRex
             IsDebugMode = defaultLauncherProfileIniFile.ReadValueBool("TorneVan", "DebugMode", false, false);
             if (IsDebugMode) FileTools.DebugOutput("Reading all configuration options", true);
             IsAdvancedMode = defaultLauncherProfileIniFile.ReadValueBool("TorneVan", "ShowAdvancedOptions", false);
-            // Saved by the welcome tips window, outside the property list, so that writing the
-            // profile never puts back the value read here.
+            // Read outside the property list; the welcome tips window saves it at once and updates
+            // the property list as it writes.
             HideWelcomeTips = defaultLauncherProfileIniFile.ReadValueBool("TorneVan", "HideWelcomeTips", false, false);
 
             // One item per plugin found as Plugins\<name>.dll, .dll.disabled or .dll.off, checked
@@ -358,11 +358,13 @@ namespace AlriRex
             NGPOverrideReplayTimeResultMessage = NGPOverrideReplayTimeResultMessageSecs != 16;
 
             // "<station>" or "<station> [API<n>]".
+            // No station is null, so that the page's station box takes a typed one.
             NGPCarMenuRallyRadio = ngpCarMenuIniFile.ReadValue("Default", "RallyRadio", "");
             Match rallyRadioApi = Regex.Match(NGPCarMenuRallyRadio, @"^(.*) \[API(\d+)\]$");
             NGPCarMenuRallyRadioAPIIdx = rallyRadioApi.Success ? int.Parse(rallyRadioApi.Groups[2].Value) : 0;
             if (rallyRadioApi.Success) NGPCarMenuRallyRadio = rallyRadioApi.Groups[1].Value;
             if (!string.IsNullOrEmpty(NGPCarMenuRallyRadio)) NGPCarMenuRallyRadioList.Add(NGPCarMenuRallyRadio);
+            else NGPCarMenuRallyRadio = null;
             NGPHidePressESCForAssistanceMessage = ngpCarMenuIniFile.ReadValueBool("Default", "HidePressESCForAssistanceMessage", false);
             NGPHideWrongWayMessage = ngpCarMenuIniFile.ReadValueBool("Default", "HideWrongWayMessage", false);
 
@@ -436,9 +438,11 @@ namespace AlriRex
             RBRAudioFMOD = rbrAudioFMODIniFile.ReadValueBool("Settings", "enableFMOD", false);
             RBRAudioFMODVolume = (int)Math.Round(ReadValuePercent(rbrAudioFMODIniFile, "Car00", "masterVolume", 1));
 
-            // The custom menu background keeps what the file holds.
+            // The custom menu background keeps what the file holds unless it is the transparent
+            // one, so that unticking the box writes no transparent value (or clears it).
             RBRTransparentMenuBackgroundCustom = new INIFile(RBRRootPath + "\\Misc\\Colors.ini").ReadValue("Color", "MenuBackground", "");
             RBRTransparentMenuBackground = RBRTransparentMenuBackgroundCustom == "0.0 0.0 0.0 0.5";
+            if (RBRTransparentMenuBackground) RBRTransparentMenuBackgroundCustom = "";
 
             // LM_Driver.ini holds half the steering wheel rotation.
             RBRSteeringWheelRotation = new INIFile(RBRRootPath + "\\misc\\LM_Driver.ini").ReadValueInt("Settings", "Max Steeringwheel degrees", 0) * 2;
