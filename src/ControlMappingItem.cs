@@ -127,6 +127,8 @@ namespace AlriRex
                                 _KeyCodes[1] = int.Parse(keyTexts[1], System.Globalization.NumberStyles.HexNumber);
                                 defSetKeyCodes = defSetKeyCodes && _KeyCodes[1] == 0;
                             }
+                            else
+                                _KeyCodes[1] = 0;
                         }
                         catch
                         {

@@ -141,7 +141,7 @@ namespace AlriRex
                             {
                                 // Codes are written in hex and joined with "+", e.g. codes 0x41
                                 // and 0x42 give "41+42".
-                                s += (s.Length > 1 ? "+" : "") + code.ToString("X");
+                                s += (s.Length > 0 ? "+" : "") + code.ToString("X");
                             }
                             ControlBindingLatestItem.BindLabel = s;
                         }

@@ -62,6 +62,7 @@ namespace AlriRex.Tests
             CommandableControlMappingItem item = SeatLeft("11+41");
             item.BackupKeyCodes();
             item.BindLabel = "20";
+            Assert.Equal("20", item.KeyCodesAsString);
 
             item.RestoreKeyCodes();
             Assert.Equal("11+41", item.KeyCodesAsString);
