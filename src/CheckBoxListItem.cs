@@ -56,9 +56,9 @@ namespace AlriRex
         }
 
         /// <summary>
-        /// The plugin's own settings file, as ApplyChanges names it, when the file exists; ""
-        /// for other plugins or a missing file. pluginPathWithoutExt is Plugins\&lt;pluginName&gt;
-        /// under the game folder.
+        /// The VR plugin's settings file when it exists: RBRvr.cfg under the game folder for
+        /// "RBRvrConfig", &lt;pluginPathWithoutExt&gt;.toml for "openRBRVR"; "" for other plugins or
+        /// a missing file. pluginPathWithoutExt is Plugins\&lt;pluginName&gt; under the game folder.
         /// </summary>
         public static string GetPluginConfigFilePath(string pluginName, string pluginPathWithoutExt, string rbrRootPath)
         {
@@ -69,17 +69,7 @@ namespace AlriRex
                     configFilePath = rbrRootPath + "\\RBRvr.cfg";
                     break;
                 case "openrbrvr":
-                case "openrbrtriples":
                     configFilePath = pluginPathWithoutExt + ".toml";
-                    break;
-                case "ngpcarmenu":
-                    configFilePath = pluginPathWithoutExt + ".ini";
-                    break;
-                case "gaugerplugin":
-                    configFilePath = pluginPathWithoutExt + ".cfg";
-                    break;
-                case "pacenote":
-                    configFilePath = pluginPathWithoutExt + "\\PaceNote.ini";
                     break;
                 default:
                     return "";

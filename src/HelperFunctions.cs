@@ -185,43 +185,28 @@ namespace AlriRex
         }
 
         /// <summary>
-        /// Reads a registry value as text. Hive "ALL" looks in HKEY_LOCAL_MACHINE, then in
-        /// HKEY_CURRENT_USER ("HKCU" or "HKEY_CURRENT_USER" only there, anything else only in the
-        /// local machine), each in the 64-bit and then the 32-bit registry view. An empty value
-        /// name reads the key's default value. Returns the first non-empty value found, or "".
+        /// Reads a registry value as text, from HKEY_LOCAL_MACHINE, then HKEY_CURRENT_USER, in the
+        /// default registry view; every caller passes hive "ALL". An empty value name reads the
+        /// key's default value. Returns the first non-empty value found, or "".
         /// </summary>
         public static string GetRegistryKeyValue(string keyPath, string valueName, string hive)
         {
-            List<RegistryHive> hives = new List<RegistryHive>();
-            if (hive == "ALL" || (hive != "HKCU" && hive != "HKEY_CURRENT_USER"))
+            foreach (RegistryKey baseKey in new[] { Registry.LocalMachine, Registry.CurrentUser })
             {
-                hives.Add(RegistryHive.LocalMachine);
-            }
-            if (hive == "ALL" || hive == "HKCU" || hive == "HKEY_CURRENT_USER")
-            {
-                hives.Add(RegistryHive.CurrentUser);
-            }
-
-            foreach (RegistryHive registryHive in hives)
-            {
-                foreach (RegistryView registryView in new[] { RegistryView.Registry64, RegistryView.Registry32 })
+                try
                 {
-                    try
+                    using (RegistryKey key = baseKey.OpenSubKey(keyPath))
                     {
-                        using (RegistryKey baseKey = RegistryKey.OpenBaseKey(registryHive, registryView))
-                        using (RegistryKey key = baseKey.OpenSubKey(keyPath))
+                        string value = key?.GetValue(valueName ?? "")?.ToString();
+                        if (!string.IsNullOrEmpty(value))
                         {
-                            string value = key?.GetValue(valueName ?? "")?.ToString();
-                            if (!string.IsNullOrEmpty(value))
-                            {
-                                return value;
-                            }
+                            return value;
                         }
                     }
-                    catch
-                    {
-                        // No access to this key: look in the next place.
-                    }
+                }
+                catch
+                {
+                    // No access to this key: look in the next place.
                 }
             }
 

@@ -5,7 +5,8 @@ namespace AlriRex
     /// <summary>
     /// Reads a car's data from the game's car list, Cars\Cars.ini: the section [CarNN] (NN is the
     /// car number of the [carNN] section in miverel_personal.ini) names the car's model file in
-    /// FileName (e.g. "Cars\Xsara\xsara.sgc") and holds the car's PhysicsNG attributes as keys.
+    /// FileName (e.g. "Cars\&lt;model&gt;\&lt;model&gt;.sgc") and holds the car's PhysicsNG
+    /// attributes as keys.
     /// </summary>
     internal static class PhysicsNGAttributes
     {

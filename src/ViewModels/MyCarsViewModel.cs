@@ -234,7 +234,10 @@ namespace AlriRex.ViewModels
             {
                 bool resetPendingChangesAfterSet = VELVETRAConfigData.Obj.PendingChanges;
                 if (SetProperty(ref _myCarSelectedSettings.SteeringRotation, value, nameof(RBRMyCarSteeringRotation)))
+                {
                     VELVETRAConfigData.Obj.UpdateMyCarSetting(_myCarSelectedSettings);
+                    RaisePropertyChanged(nameof(RBRMyCarSteeringRotationDefaultOnBlank));
+                }
 
 				VELVETRAConfigData.Obj.PendingChanges = resetPendingChangesAfterSet;
 			}

@@ -10,7 +10,6 @@ namespace AlriRex.Tests
     {
         [Theory]
         [InlineData("docs/Welcome/tip 1.png Width=400 Height=300", 400, 300)]
-        [InlineData("height=\"300\" docs/Welcome/tip 1.png width=\"400\"", 400, 300)]
         [InlineData("docs/Welcome/tip 1.png Width=400", 400, 0)]
         public void SizeAttributesAreReadAndRemovedLeavingTheFileName(string line, int width, int height)
         {

@@ -5,7 +5,7 @@ namespace AlriRex.WndMain.ViewModels
     /// <summary>
     /// Reads the attributes of a welcome tip's image line: the image file name followed by
     /// optional size attributes, e.g. "docs\Welcome\tip1.png Width=400 Height=300". Attribute
-    /// names are matched without regard to case and a value may be quoted (Width="400").
+    /// names are matched without regard to case.
     /// </summary>
     public static class Markdown
     {
@@ -14,7 +14,7 @@ namespace AlriRex.WndMain.ViewModels
         /// </summary>
         private static Regex AttribRegex(string attribName)
         {
-            return new Regex(@"(^|\s+)" + Regex.Escape(attribName) + @"\s*=\s*[""']?(?<value>[^\s""']*)[""']?", RegexOptions.IgnoreCase);
+            return new Regex(@"(^|\s+)" + Regex.Escape(attribName) + @"\s*=\s*(?<value>\S*)", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
