@@ -358,11 +358,11 @@ namespace AlriRex
             NGPOverrideReplayTimeResultMessage = NGPOverrideReplayTimeResultMessageSecs != 16;
 
             // "<station>" or "<station> [API<n>]".
-            // No station is null, so that the page's station box takes a typed one.
             NGPCarMenuRallyRadio = ngpCarMenuIniFile.ReadValue("Default", "RallyRadio", "");
             Match rallyRadioApi = Regex.Match(NGPCarMenuRallyRadio, @"^(.*) \[API(\d+)\]$");
             NGPCarMenuRallyRadioAPIIdx = rallyRadioApi.Success ? int.Parse(rallyRadioApi.Groups[2].Value) : 0;
             if (rallyRadioApi.Success) NGPCarMenuRallyRadio = rallyRadioApi.Groups[1].Value;
+            // A missing or empty station is null, so that the page's station box takes a typed one.
             if (!string.IsNullOrEmpty(NGPCarMenuRallyRadio)) NGPCarMenuRallyRadioList.Add(NGPCarMenuRallyRadio);
             else NGPCarMenuRallyRadio = null;
             NGPHidePressESCForAssistanceMessage = ngpCarMenuIniFile.ReadValueBool("Default", "HidePressESCForAssistanceMessage", false);
