@@ -46,7 +46,7 @@ namespace AlriRex.ViewModels
             SelectedReplays = new ObservableCollection<Replay>();
         }
         public ObservableCollection<Replay> VisibleReplays { get; private set; }
-        private ObservableCollection<Replay> SelectedReplays { get; set; }
+        public ObservableCollection<Replay> SelectedReplays { get; private set; }
 
         public Command PlayCommand { get; private set; }
         public Command DeleteCommand { get; private set; }
