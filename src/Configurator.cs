@@ -772,10 +772,10 @@ namespace AlriRex
                 }
                 else
                 {
-                    // A mismatch resets the match without rechecking the current byte as a new
-                    // start, so overlapping prefixes can be missed. For example, "aab" does not
-                    // match the keyword "ab".
-                    searchArrayOffset = 0;
+                    // A mismatch restarts the match with the current byte retested as a new start,
+                    // so "aab" matches the keyword "ab".
+                    searchArrayOffset = dataArrayByte == searchArray[0] ? 1 : 0;
+                    nextUniCharBytePairSkipCheck = unicodeText && searchArrayOffset == 1;
                 }
             }
 

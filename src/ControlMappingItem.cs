@@ -95,7 +95,7 @@ namespace AlriRex
             set
             {
                 // Empty or null input, all-zero codes and unparsable text all fall back to the
-                // default key codes.
+                // default key codes, and empty input also drops an axis binding's label.
                 bool defSetKeyCodes = true;
                 // To keep the id of the GamePad/Joystock|Wheel axis, without any reference to the device
                 if (!string.IsNullOrEmpty(value))
@@ -136,6 +136,8 @@ namespace AlriRex
                         }
                     }
                 }
+                else
+                    _BindLabel = string.Empty;
                 // When no key code is provided, we will use the default ones
                 if (defSetKeyCodes)
                     Array.Copy(_DefaultKeyCodes, _KeyCodes, 2); // There are 2 key codes

@@ -22,7 +22,6 @@ namespace AlriRex
 
         private readonly string? _INIFileName;
         private readonly string? _INIFileNamePart;
-        private readonly bool _FileExists;
         private readonly IniFileType _FileType;
 
         public enum BoolValueType
@@ -44,7 +43,7 @@ namespace AlriRex
         {
             get
             {
-                return _FileExists;
+                return System.IO.File.Exists(_INIFileName);
             }
         }
 
@@ -65,7 +64,6 @@ namespace AlriRex
             _FileType = fileType;
             _INIFileName = iniFileName;
             _INIFileNamePart = System.IO.Path.GetFileNameWithoutExtension(iniFileName);
-            _FileExists = System.IO.File.Exists(iniFileName);
         }
 
         public void WriteValue(string Section, string Key, string Value, bool updatePropertyList = true, string propName = "")
@@ -131,8 +129,8 @@ namespace AlriRex
                         }
                     }
 
-                    // Add new value
-                    if (FileType != IniFileType.Toml)
+                    // Add new value, at the end of a TOML file without sections
+                    if (FileType != IniFileType.Toml || tomlSectionFirstLine < 0)
                     {
                         if (lineFound == false)
                         {
@@ -227,7 +225,7 @@ namespace AlriRex
 
             // In OneNull mode the file is scanned for the key inside the section, including a line
             // commented out with ';', so it can be toggled in place.
-            string[] Lines = System.IO.File.ReadAllLines(_INIFileName);
+            string[] Lines = FileExists ? System.IO.File.ReadAllLines(_INIFileName) : new string[0];
 
             string trimmedLine;
             int n, firstValue;
@@ -367,7 +365,7 @@ namespace AlriRex
                             }
                             // Sample: "MenuFolderCustomPath\r\n MenuFolderCustomPath = D:\..." => " MenuFolderCustomPath"
                             // Sample: "MenuCustomPath=\r\n MenuCustomPath = D:\..." => " MenuCustomPath"
-                            if (trimmedLine.StartsWith(Key, StringComparison.InvariantCultureIgnoreCase))
+                            if (trimmedLine.StartsWith(Key + "=", StringComparison.InvariantCultureIgnoreCase) || trimmedLine.StartsWith(Key + " ", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 n = trimmedLine.IndexOf('=');
                                 if (n >= 0)
@@ -582,9 +580,9 @@ namespace AlriRex
             const uint bufferLength = (uint)short.MaxValue;
             var pReturnBuffer = Marshal.AllocCoTaskMem((int)bufferLength);
             var charCount = GetPrivateProfileSectionNames(pReturnBuffer, bufferLength, fileName);
-            // On a zero result the buffer is returned without being freed.
             if (charCount == 0)
             {
+                Marshal.FreeCoTaskMem(pReturnBuffer);
                 return _noSections;
             }
 

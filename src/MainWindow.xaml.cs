@@ -151,7 +151,10 @@ namespace AlriRex
                     // Empty
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                AdonisUI.Controls.MessageBox.Show(ex.Message, "Error - Launch RBR", AdonisUI.Controls.MessageBoxButton.OK, AdonisUI.Controls.MessageBoxImage.Error);
+            }
 
             Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal;
         }

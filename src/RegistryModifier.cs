@@ -76,7 +76,8 @@ namespace AlriRex
 		private static void BackupRegistryKeys(string regFileName, string bakRegFileName)
 		{
 			// Each key is exported on its own to the .tmp file and then appended to the backup.
-			// The " /y" argument lets reg.exe overwrite the .tmp file from the previous key.
+			// The .tmp file of the previous key is deleted first, so a key that fails to export
+			// adds nothing.
 			List<string> keys = GetListOfRegistryKeyNames(regFileName);
 			string bakRegFileName2 = bakRegFileName + ".tmp";
 			using (StreamWriter sw = new StreamWriter(bakRegFileName, false, System.Text.Encoding.Unicode))
@@ -87,6 +88,7 @@ namespace AlriRex
 				sw.WriteLine("");
 				foreach (string key in keys)
 				{
+					File.Delete(bakRegFileName2);
 					LaunchRegistryTool("export \"" + key + "\"", bakRegFileName2, " /y");
 					if (File.Exists(bakRegFileName2))
 					{
@@ -128,9 +130,16 @@ namespace AlriRex
 			using (StreamWriter sw = File.CreateText(removalRegFileName))
 			{
 				string line;
+				bool continuation = false;
 				while ((line = sr.ReadLine()) != null)
 				{
 					string tline = line.Trim();
+					if (continuation)
+					{
+						// The rest of a value spanning several lines, which its deletion covers.
+						continuation = tline.EndsWith('\\');
+						continue;
+					}
 					if (!string.IsNullOrEmpty(tline) && 
 						!tline.StartsWith("Windows Registry Editor Version", StringComparison.OrdinalIgnoreCase)
 						)
@@ -143,6 +152,7 @@ namespace AlriRex
 							// just that value. "@=..." maps to "@=-".
 							if (splitPos > 0)
 							{
+								continuation = tline.EndsWith('\\');
 								tline = tline.Substring(0, splitPos + 1) + "-";
 							}
 						}

@@ -146,7 +146,7 @@ namespace AlriRex
             }
 
             string minidashPos = oldDashStyle = string.Empty;
-            if (iniDashPositions.FileExists && dashMode == "race")
+            if (iniDashPositions.FileExists && dashMode == "race" && File.Exists(RBRRootPath + "\\misc\\" + dashType + ".ini"))
             {
                 using (StreamReader sr = new StreamReader(RBRRootPath + "\\misc\\" + dashType + ".ini"))
                 {
@@ -228,9 +228,9 @@ namespace AlriRex
 
                             // Keys are stored negated so the ascending SortedDictionary yields the
                             // highest resolution first; for example 1280 and 800 become -1280 and
-                            // -800. A plain "rsfdash" file gets key 0 and sorts last. Two files
-                            // with the same width make Add throw.
-                            dashResFiles.Add(prevResX * -1, s);
+                            // -800. A plain "rsfdash" file gets key 0 and sorts last. Of two files
+                            // with the same width, the first one found is kept.
+                            dashResFiles.TryAdd(prevResX * -1, s);
                         }
                     }
 
@@ -636,7 +636,7 @@ namespace AlriRex
             INIFile iniPersonal = new INIFile(RBRRootPath + "\\miverel_personal.ini", INIFile.IniFileType.Ini);
 
             foreach (var carName in iniPersonal.SectionNames()
-                                               .Where(section => int.TryParse(section.Split("car")[1], out _))
+                                               .Where(section => int.TryParse(section.Split("car").ElementAtOrDefault(1), out _))
                                                .Select(section => iniPersonal.ReadValue(section, "name", "", false, ""))
                                                .OrderBy(x => x)
                                                .ToList())

@@ -169,8 +169,8 @@ namespace AlriRex
 
             sourceFileName = RBRRootPath + "\\" + sourceFileName;
 
-            // An empty source name makes the identity checks below fail, so the stored copy is
-            // left as it is.
+            // An empty source name skips the refresh below, so the stored copy and the live file
+            // are left as they are.
             if (!System.IO.File.Exists(sourceFileName))
                 sourceFileName = "";
 
@@ -193,7 +193,7 @@ namespace AlriRex
                 {
                     // Update stored dxvk disabled d3d9.dll version
 
-                    if (!FileTools.BinaryIdenticalFiles(sourceFileName, RBRRootPath + "\\d3d9.dll") && !FileTools.BinaryIdenticalFiles(sourceFileName, RBRRootPath + "\\d3d9.dll.dxvk.disabled"))
+                    if (sourceFileName != "" && !FileTools.BinaryIdenticalFiles(sourceFileName, RBRRootPath + "\\d3d9.dll") && !FileTools.BinaryIdenticalFiles(sourceFileName, RBRRootPath + "\\d3d9.dll.dxvk.disabled"))
                     {
                         // The stored copy is refreshed from the selected version and the live file
                         // is removed so that the rename below puts the selected version in place.

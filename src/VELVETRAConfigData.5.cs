@@ -25,8 +25,7 @@ namespace AlriRex {
             if (String.IsNullOrEmpty(RBRRootPath)) return;
 
             // The whole write runs inside one try; an exception in any step stops every later file
-            // write, shows a message box and keeps the debug log, but PendingChanges is still
-            // cleared afterwards.
+            // write, shows a message box and keeps the debug log, and PendingChanges stays set.
             try {
                 if (IsDebugMode) FileTools.DebugOutput("Writing all configuration options");
                 // Set before any file is touched so other code can tell a bulk write is in
@@ -54,7 +53,10 @@ namespace AlriRex {
                     }
                 } catch (Exception ex) {
                     if (IsDebugMode) FileTools.DebugOutput(ex.ToString());
-                    openRbrTriplesConfigToml = new TomlTable();
+                    // A file that is there but cannot be parsed is reported and not written below,
+                    // so the other settings in it are not lost.
+                    openRbrTriplesConfigToml = System.IO.File.Exists(RBRRootPath + "\\Plugins\\openrbrtriples.toml") ? null : new TomlTable();
+                    if (openRbrTriplesConfigToml == null && PluginExists("openRBRTriples")) MessageBox.Show(ex.Message, "Error - openrbrtriples.toml", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 INIFile rbrDriverFile = new INIFile(RBRRootPath + "\\misc\\LM_Driver.ini");
                 INIFile rbrInputIniFile = new INIFile(RBRRootPath + "\\Input.ini");
@@ -586,7 +588,7 @@ namespace AlriRex {
                 launcherProfileIniFile.WriteValueInt("openRBRTriples", "SavedCubicEnvMapsValue", RBRCubicEnvironmentMapsIdxPrevious);
 
                 // write triples config
-                if (PluginExists("openRBRTriples")) {
+                if (PluginExists("openRBRTriples") && openRbrTriplesConfigToml != null) {
 
                     TomlNode screenArrayNode = openRbrTriplesConfigToml["screen"];
                     TomlArray screenArray = ((screenArrayNode != null) && screenArrayNode.IsArray) ? screenArrayNode as TomlArray : new TomlArray();
@@ -640,6 +642,7 @@ namespace AlriRex {
                             writer.Flush();
                         }
                     } catch (Exception ex) {
+                        MessageBox.Show(ex.Message, "Error - File write", MessageBoxButton.OK, MessageBoxImage.Error);
                         if (IsDebugMode) FileTools.DebugOutput("ERROR. File write error in plugins/openrbrtriples.toml file");
                         if (IsDebugMode) FileTools.DebugOutput(ex.ToString());
                     }
@@ -883,6 +886,9 @@ namespace AlriRex {
                 // earlier uses the name as is.
                 WriteProfilePropertyValues(RBRRootPath + @"\tornevan\Configs\" + (String.IsNullOrEmpty(LauncherProfileName) ? "default" : LauncherProfileName) + ".ini");
 
+                // Cleared only when every write got through, so after a failure the changes
+                // still count as pending.
+                PendingChanges = false;
                 IsApplyingSettings = false;
 
                 // this will help to re-do PreLoad AutoExecApps checks
@@ -903,9 +909,6 @@ namespace AlriRex {
             } finally {
                 IsApplyingSettings = false;
             }
-            // Runs after the catches, so pending changes are cleared even when a write failed; an
-            // empty root path returns early without clearing them.
-            PendingChanges = false;
             if (IsDebugMode) FileTools.DebugOutput("Completed writing all configuration options");
         }
     }

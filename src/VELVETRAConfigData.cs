@@ -596,11 +596,14 @@ namespace AlriRex
                 //dash is 1440
                 if (aspectRatioX >= 1600)
                 {
+                    aspectRatioX = RBRXRes;
                     isHorizWide = true;
                 }
-
-                aspectRatioX = 1440;
-                yDimension = 1080;
+                else
+                {
+                    aspectRatioX = 1440;
+                    yDimension = 1080;
+                }
             }
 
             // aspectRatioX is the calculated aspectRatio

@@ -48,5 +48,33 @@ namespace AlriRex.Tests
             Assert.Equal("openxr", ini.ReadValue("", "runtime", "", false));
             Assert.Equal("", ini.ReadValue("", "msaa", "", false));
         }
+
+        [Fact]
+        public void NewFilesAreWrittenAndReadBackByTheWholeKey()
+        {
+            // Neither file is there when the instances are made, as on a first ApplyChanges.
+            string dxvk = Path.Combine(folder, "dxvk.conf");
+            string toml = Path.Combine(folder, "openrbrvr.toml");
+            INIFile rawIni = new(dxvk, INIFile.IniFileType.Raw);
+            INIFile tomlIni = new(toml, INIFile.IniFileType.Toml);
+
+            rawIni.WriteValue("", "d3d9.forceSwapchainMSAAx", "8", false);
+            rawIni.WriteValue("", "d3d9.forceSwapchainMSAA", "4", false);
+            tomlIni.WriteValue("", "superSampling", "1.5", false);
+
+            Assert.Equal("4", rawIni.ReadValue("", "d3d9.forceSwapchainMSAA", "", false));
+            Assert.Equal(new[] { "", "superSampling = 1.5" }, File.ReadAllLines(toml));
+            Assert.Equal("1.5", tomlIni.ReadValue("", "superSampling", "", false));
+        }
+
+        [Fact]
+        public void OneNullFlagTurnedOffOnAMissingFileWritesNothing()
+        {
+            string path = Path.Combine(folder, "Telemetry.ini");
+
+            new INIFile(path).WriteValueBool("NGP", "position", false, INIFile.BoolValueType.OneNull, false);
+
+            Assert.False(File.Exists(path));
+        }
     }
 }
