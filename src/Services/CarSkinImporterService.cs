@@ -49,7 +49,7 @@ namespace AlriRex.Services
                     if (filesProcessed != 0)
                     {
                         // PickSkinsThenImport returns -1 when the pick window was confirmed with
-                        // an empty list; that is reported as 0 rather than as a cancelled dialog
+                        // no skin ticked; that is reported as 0 rather than as a cancelled dialog
                         // (null).
                         return filesProcessed == -1 ? 0 : filesProcessed;
                     }
@@ -116,7 +116,7 @@ namespace AlriRex.Services
                     }
                 }
 
-                IEnumerable<SelectableCarSkin> processedCarSkins = ProcessSkinsFrom_VELVETRAZip(skinFolder);
+                IEnumerable<SelectableCarSkin> processedCarSkins = ProcessSkinsFrom_VELVETRAZip(skinFolder, tempPath);
                 return (processedCarSkins, tempPath);
             }
             catch (Exception e)
@@ -125,7 +125,8 @@ namespace AlriRex.Services
                       MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
-            return (Enumerable.Empty<SelectableCarSkin>(), (string)null);
+            // The archive was extracted, so the caller still gets the temp folder to delete.
+            return (Enumerable.Empty<SelectableCarSkin>(), tempPath);
         }
 
         #endregion Public Methods
@@ -134,9 +135,10 @@ namespace AlriRex.Services
 
         /// <summary>
         /// Each folder is expected at &lt;car&gt;\skins; its parent name picks the game car folder
-        /// the skins go into. Only folders that pass validation are offered.
+        /// the skins go into. A skins folder at the archive root (tempPath) names no car, so the
+        /// first skin's textures pick it. Only folders that pass validation are offered.
         /// </summary>
-        private static IEnumerable<SelectableCarSkin> ProcessSkinsFrom_VELVETRAZip(IEnumerable<string> skinFolders)
+        private static IEnumerable<SelectableCarSkin> ProcessSkinsFrom_VELVETRAZip(IEnumerable<string> skinFolders, string tempPath)
         {
             VELVETRAConfigData configObj = VELVETRAConfigData.Obj;
             var processedSkinList = new List<SelectableCarSkin>();
@@ -148,7 +150,12 @@ namespace AlriRex.Services
                 var skins = dirInfo.GetDirectories().Select(x => LocalCarSkinService.ParseSkinFolder(x.FullName))
                     .Where(x => LocalCarSkinService.ValidateSkin(x));
 
-                if (skins.Any())
+                if (skins.Any() && string.Compare(dirInfo.Parent.FullName, tempPath, true) == 0)
+                {
+                    carFolder = skins.First().CarFolderName;
+                }
+
+                if (skins.Any() && !string.IsNullOrEmpty(carFolder))
                 {
                     // The destination skins folder is created even before the player picks
                     // anything, so cancelling can still leave an empty folder behind.
@@ -169,7 +176,7 @@ namespace AlriRex.Services
 
         /// <summary>
         /// Shows the pick window and copies the ticked skins, overwriting existing files. Returns
-        /// the number copied, -1 for an empty confirmed list, 0 when cancelled.
+        /// the number copied, -1 when confirmed with no skin ticked, 0 when cancelled.
         /// </summary>
         private static int PickSkinsThenImport(IEnumerable<SelectableCarSkin> tempSkinList)
         {
@@ -180,7 +187,7 @@ namespace AlriRex.Services
             if (result == true)
             {
                 // Continue with selected skins
-                if (SkinPickViewModel.CarSkins.Count() == 0)
+                if (!SkinPickViewModel.CarSkins.Any(x => x.IsSelected))
                 {
                     return -1;
                 }
@@ -445,7 +452,7 @@ namespace AlriRex.Services
             {
                 // The output folder lives inside tempPath; without this skip the recursion would
                 // walk its own results.
-                if (str2.StartsWith(conversionOutputPath, StringComparison.OrdinalIgnoreCase))
+                if (string.Compare(str2, conversionOutputPath, true) == 0)
                 {
                     continue;
                 }

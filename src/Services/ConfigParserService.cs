@@ -118,7 +118,9 @@ namespace AlriRex.Services
                 }
                 if (searchReplaceLines.Count > 0)
                 {
-                    lines = new List<string>(File.ReadAllLines(filePath));
+                    // Windows-1252 maps every byte to a character and back, so the lines not fixed
+                    // keep their bytes (a file with a byte order mark is decoded as the mark says).
+                    lines = new List<string>(File.ReadAllLines(filePath, _encodingsToTry[0]));
 
                     for (int i = 0; i < lines.Count; i++)
                     {
@@ -138,9 +140,8 @@ namespace AlriRex.Services
 
                 if (saveFixedFile)
                 {
-                    // Written back with the default encoding of File.WriteAllLines, not the
-                    // encoding the file was read with.
-                    File.WriteAllLines(filePath, lines);
+                    // Written back as Windows-1252, so the lines not fixed keep their bytes.
+                    File.WriteAllLines(filePath, lines, _encodingsToTry[0]);
                 }
             }
             catch (Exception e)
