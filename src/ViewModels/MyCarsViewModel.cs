@@ -444,11 +444,11 @@ namespace AlriRex.ViewModels
                     // update calls ChangeCar on it.
                     SkinManagerViewModel = new SkinManagerViewModel();
 
-                    UpdateMyCarsList();
-
                     // An empty placeholder is set so that property getters bound before any
                     // selection do not dereference null.
                     _myCarSelectedSettings = new MyCar();
+
+                    UpdateMyCarsList();
 
 
 

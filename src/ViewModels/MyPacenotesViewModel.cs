@@ -62,7 +62,7 @@ namespace AlriRex.ViewModels
                 // back at the end so this toggle does not count as an unsaved launcher change.
                 bool orgPendingChanges = VELVETRAConfigData.Obj.PendingChanges;
                 // Only a real change is written back to PacenoteManager, so assigning the same
-                // value during a stage switch writes nothing.
+                // value writes nothing.
                 if (SetProperty(ref currentStage_myPacenote.DifferentiateM, value))
                 {
                     PacenoteManager.SetMyPacenoteSettings(NGPMyPacenoteSelectedMap, currentStage_myPacenote);
@@ -139,10 +139,7 @@ namespace AlriRex.ViewModels
 
             MyPacenote myPacenote_SelectedMap = PacenoteManager.GetMyPacenoteDataForMap(_NGPMyPacenoteSelectedMap);
 
-            // This reads ActiveStatus from the stage loaded before, not from
-            // myPacenote_SelectedMap, because currentStage_myPacenote is only replaced at the end
-            // of this method.
-            NGPMyPacenoteActiveStatus = currentStage_myPacenote.ActiveStatus;
+            NGPMyPacenoteActiveStatus = myPacenote_SelectedMap.ActiveStatus;
             if (myPacenote_SelectedMap.ActiveStatus == "default")
             {
                 NGPMyPacenoteActivePacenoteFileName = "(default)";
@@ -198,14 +195,13 @@ namespace AlriRex.ViewModels
                 }
             }
 
-            // These setters still write to the previous stage object, since
-            // currentStage_myPacenote is replaced only on the next line. When the values differ,
-            // they are saved under NGPMyPacenoteSelectedMap, which already names the new stage.
-            NGPMyPacenotesDifferentiateM = myPacenote_SelectedMap.DifferentiateM;
-            NGPMyPacenotesDifferentiateN = myPacenote_SelectedMap.DifferentiateN;
-            NGPMyPacenotesDifferentiateE = myPacenote_SelectedMap.DifferentiateE;
-            NGPMyPacenotesDifferentiateO = myPacenote_SelectedMap.DifferentiateO;
+            // The stage's own object is taken as it was read, so neither stage's flags are changed
+            // or saved here; the views only read the four flags again.
             currentStage_myPacenote = myPacenote_SelectedMap;
+            RaisePropertyChanged(nameof(NGPMyPacenotesDifferentiateM));
+            RaisePropertyChanged(nameof(NGPMyPacenotesDifferentiateN));
+            RaisePropertyChanged(nameof(NGPMyPacenotesDifferentiateE));
+            RaisePropertyChanged(nameof(NGPMyPacenotesDifferentiateO));
         }
 
         private string _NGPMyPacenoteMapName;

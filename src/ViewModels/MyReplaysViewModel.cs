@@ -186,7 +186,7 @@ namespace AlriRex.ViewModels
                 // set working directory to specified RBR installation folder (The location of the RBR exacutable)
                 PSI.WorkingDirectory = VELVETRAConfigData.Obj.RBRRootPath;
                 // The launcher's priority is raised while the game starts, then set back to
-                // BelowNormal. Start errors are ignored, and the using block only releases the
+                // BelowNormal. A start error is shown, and the using block only releases the
                 // process handle.
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Normal;
                 try
@@ -195,8 +195,11 @@ namespace AlriRex.ViewModels
                     {
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    AdonisUI.Controls.MessageBox.Show(ex.Message + Environment.NewLine + PSI.FileName,
+                        "GalveVia_Launcher - " + Lang.T("My_Replays"),
+                        AdonisUI.Controls.MessageBoxButton.OK, AdonisUI.Controls.MessageBoxImage.Error, AdonisUI.Controls.MessageBoxResult.None);
                 }
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal;
 

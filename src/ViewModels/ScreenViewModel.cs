@@ -786,10 +786,8 @@ namespace AlriRex.ViewModels
                 SetProperty(ref Obj.RBRPresetQualityIdx, value);
 
                 // Presets 0 to 2 fill every quality setting. Each property setter used here sets
-                // this preset to 3 (custom), so the raises follow the order below. After a preset
-                // runs, Obj.RBRPresetQualityIdx ends at 3 unless the final assignments do not
-                // reach the setter. Any other value, including 3, leaves the individual settings
-                // alone.
+                // this preset to 3 (custom), so the chosen preset is stored again after them. Any
+                // other value, including 3, leaves the individual settings alone.
                 if (RBRPresetQualityIdx == 0)
                 {
                     RBRCubicEnvironmentMapsIdx = 0;
@@ -852,6 +850,7 @@ namespace AlriRex.ViewModels
                     RBRRenderCarShadowsVR = RBRRenderCarShadows;
                 }
 
+                SetProperty(ref Obj.RBRPresetQualityIdx, value);
                 RaisePropertyChanged("RBRRenderQualityWarningVisibility");
             }
         }
