@@ -528,9 +528,9 @@ namespace AlriRex.Services
         {
             DirectoryInfo texturesDirectoryInfo = new(skinnableCar.CarTexturesDirectory);
 
-            // Any file matching ".rsfconfig" in the textures folder is deleted before the new
+            // Any file ending in ".rsfconfig" in the textures folder is deleted before the new
             // choice is recorded.
-            IEnumerable<FileInfo> possibleMetadataFiles = texturesDirectoryInfo.EnumerateFiles(".rsfconfig");
+            IEnumerable<FileInfo> possibleMetadataFiles = texturesDirectoryInfo.EnumerateFiles("*.rsfconfig");
 
             FileInfo[] metadataArray = possibleMetadataFiles as FileInfo[] ?? possibleMetadataFiles.ToArray();
 
